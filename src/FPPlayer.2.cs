@@ -713,5 +713,161 @@ public partial class FPPlayer : FPBase360 {
 			state = State_InAir;
 		}
 	}
+	
+	/// <summary>
+	/// Rolls on with only deceleration until the speed drops below 1 or the ground is lost. Ground
+	/// moves still run, so an attack, guard or throw can start from the roll.
+	/// </summary>
+	public void State_Carol_Roll() {
+		SetPlayerAnimation("Rolling",0,0);
+		
+		if(onGround) {
+			if(input.jumpPress) {
+				Action_Jump();
+			}
+			else {
+				input.left = false;
+				input.right = false;
+				ApplyGroundForces();
+				angle = groundAngle;
+				
+				if(Mathf.Abs(groundVel) < 1) {
+					if(input.down) {
+						state = State_Crouching;
+						SetPlayerAnimation("Crouching_Loop",0,0);
+					}
+					else {
+						state = State_Ground;
+					}
+				}
+				else {
+					Action_Carol_GroundMoves();
+				}
+			}
+		}
+		else {
+			// "Rolling" keeps playing in the air, so an attack there becomes WildClaw.
+			state = State_InAir;
+		}
+	}
+	
+	/// <summary>
+	/// Throws a jump disc on the first frame at 12 units of speed along specialAttackDirection,
+	/// mirrored when facing left, spending all energy. Ends with the Throw animation.
+	/// </summary>
+	public void State_Carol_JumpDiscThrow() {
+		if(genericTimer == 0) {
+			CarolJumpDisc disc = (CarolJumpDisc)FPStage.CreateStageObject(CarolJumpDisc.classID, position.x, position.y);
+			disc.parentObject = this;
+			disc.hangTime = 80f;
+			if(direction == FPDirection.FACING_LEFT) {
+				disc.velocity.x = -Mathf.Cos(Mathf.Deg2Rad * specialAttackDirection) * 12;
+			}
+			else {
+				disc.velocity.x = Mathf.Cos(Mathf.Deg2Rad * specialAttackDirection) * 12;
+			}
+			disc.velocity.y = Mathf.Sin(Mathf.Deg2Rad * specialAttackDirection) * 12;
+			
+			energy = 0f;
+		}
+		genericTimer += FPStage.deltaTime;
+		
+		if(onGround) {
+			if(input.jumpPress) {
+				Action_SoftJump();
+			}
+			else {
+				ApplyGroundForces();
+				angle = groundAngle;
+			}
+			
+			jumpAbilityFlag = false;
+		}
+		else {
+			ApplyAirForces();
+			ApplyGravityForce();
+			RotatePlayerUpright();
+			
+			if(!input.jumpHold && jumpReleaseFlag) {
+				jumpReleaseFlag = false;
+				if(velocity.y > jumpRelease) {velocity.y = jumpRelease;}
+			}
+			
+			if(inWater) {
+				ApplyWaterForces();
+				velocity.y += 0.30f * FPStage.deltaTime;
+				if(velocity.y < -4.5f) {velocity.y = -4.5f;}
+			}
+		}
+		
+		if(animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f) {
+			if(onGround) {
+				state = State_Ground;
+			}
+			else {
+				SetPlayerAnimation("Jumping",0.5f,0.5f);
+				state = State_InAir;
+			}
+		}
+	}
+	
+	/// <summary>
+	/// Moves in a straight line from jumpDiscStart to jumpDiscEnd over 10 time units, then hops off
+	/// with 4 upward speed. With useSpecialItem set, the player arrives riding the bike.
+	/// </summary>
+	public void State_Carol_JumpDiscWarp() {
+		genericTimer += FPStage.deltaTime;
+		float t = Mathf.Min(genericTimer / 10, 1);
+		
+		position.x = jumpDiscStart.x + (jumpDiscEnd.x - jumpDiscStart.x) * t;
+		position.y = jumpDiscStart.y + (jumpDiscEnd.y - jumpDiscStart.y) * t;
+		velocity.x = 0;
+		velocity.y = 0;
+		onGround = false;
+		SetPlayerAnimation("Rolling",0,0);
+		
+		if(t >= 1) {
+			velocity.y = 4;
+			genericTimer = 0;
+			state = State_InAir;
+			
+			if(useSpecialItem) {
+				Action_Carol_MountBike();
+			}
+			
+			SetPlayerAnimation("Jumping",0,0);
+		}
+	}
+	
+	/// <summary>
+	/// The reverse of the swap State_KO does: stats and sounds come from swapCharacter, which then
+	/// advances one step down the chain, and the bike animator replaces Carol's.
+	/// </summary>
+	private void Action_Carol_MountBike() {
+		characterID = swapCharacter.characterID;
+		topSpeed = swapCharacter.topSpeed;
+		acceleration = swapCharacter.acceleration;
+		deceleration = swapCharacter.deceleration;
+		airAceleration = swapCharacter.airAceleration;
+		skidDeceleration = swapCharacter.skidDeceleration;
+		skidThreshold = swapCharacter.skidThreshold;
+		gravityStrength = swapCharacter.gravityStrength;
+		jumpStrength = swapCharacter.jumpStrength;
+		jumpRelease = swapCharacter.jumpRelease;
+		climbingSpeed = swapCharacter.climbingSpeed;
+		sfxJump = swapCharacter.sfxJump;
+		sfxSkid = swapCharacter.sfxSkid;
+		sfxIdle = swapCharacter.sfxIdle;
+		sfxMove = swapCharacter.sfxMove;
+		swapCharacter = swapCharacter.swapCharacter;
+		animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_BIKECAROL];
+		hasSpecialItem = false;
+		useSpecialItem = false;
+		hasSwitchedAnimators = true;
+		
+		if(childSprite != null) {
+			childSprite.childSprite.enabled = false;
+		}
+	}
 	#endregion
 }

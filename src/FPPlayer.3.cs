@@ -611,4 +611,288 @@ public partial class FPPlayer : FPBase360
 			}
 		}
 	}
+
+	/// <summary>
+	/// Ground moves for MILLA: guard first, then attack (a dig from the crouch), then the shield.
+	/// </summary>
+	public void Action_Milla_GroundMoves()
+	{
+		if (guardTime <= 0f && input.guardPress)
+		{
+			if (Mathf.Abs(groundVel) < 3f)
+			{
+				SetPlayerAnimation("Guard", 0f, 0f);
+				idleTimer = Mathf.Min(idleTimer, 0f);
+				groundVel = 0f;
+			}
+			else
+			{
+				SetPlayerAnimation("GuardRun", 0f, 0f);
+				animator.speed = Mathf.Max(1f, 0.7f + Mathf.Abs(velocity.x * 0.05f));
+			}
+			Action_Guard();
+			GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, position.x, position.y);
+			guardFlash.parentObject = this;
+			FPAudio.PlaySfx(sfxGuard);
+		}
+		else if (input.attackPress)
+		{
+			if (state == State_Crouching)
+			{
+				// The dig starts with 0.3 of charge, the same as one attack press while digging.
+				SetPlayerAnimation("Digging", 0f, 0f);
+				genericTimer = 0.3f;
+				state = State_Milla_Dig;
+			}
+			else if (state != State_Milla_Dig && state != State_Milla_Attack)
+			{
+				SetPlayerAnimation("Attack", 0f, 0f);
+				genericTimer = 0f;
+				state = State_Milla_Attack;
+				idleTimer = 0f - fightStanceTime;
+				Action_PlayVoiceArray("Attack");
+			}
+		}
+		else if (input.specialPress)
+		{
+			Action_Milla_Shield();
+		}
+	}
+
+	/// <summary>
+	/// Air moves for MILLA: guard, attack, shield, and holding jump while falling to float.
+	/// </summary>
+	public void Action_Milla_AirMoves()
+	{
+		if (guardTime <= 0f && input.guardPress)
+		{
+			SetPlayerAnimation("GuardAir", 0f, 0f);
+			animator.speed = Mathf.Max(1f, 0.7f + Mathf.Abs(velocity.x * 0.05f));
+			Action_Guard();
+			GuardFlash guardFlash = (GuardFlash)FPStage.CreateStageObject(GuardFlash.classID, position.x, position.y);
+			guardFlash.parentObject = this;
+			FPAudio.PlaySfx(sfxGuard);
+		}
+		else if (input.attackPress)
+		{
+			SetPlayerAnimation("AirAttack", 0f, 0f);
+			genericTimer = 0f;
+			state = State_Milla_Attack;
+			idleTimer = 0f - fightStanceTime;
+			Action_PlayVoiceArray("Attack");
+		}
+		else if (input.specialPress)
+		{
+			Action_Milla_Shield();
+		}
+		else if (velocity.y < 0f && input.jumpHold && !jumpAbilityFlag)
+		{
+			SetPlayerAnimation("Float", 0f, 0f);
+			state = State_Milla_Float;
+		}
+	}
+
+	/// <summary>
+	/// Raises a shield in front of the player. With full energy it is a super shield, which spends
+	/// all of it.
+	/// </summary>
+	private void Action_Milla_Shield()
+	{
+		SetPlayerAnimation("Shield", 0f, 0f);
+		state = State_Milla_Shield;
+		genericTimer = 0f;
+		specialAttackDirection = 0;
+		MillaShield shield = (MillaShield)FPStage.CreateStageObject(MillaShield.classID, position.x, position.y);
+		shield.parentObject = this;
+		shield.superShield = energy >= 100f;
+		if (shield.superShield)
+		{
+			energy = 0f;
+		}
+	}
+
+	/// <summary>
+	/// Holds the shield while special is held, aimed 45 degrees up or down by the stick. Attack
+	/// fires it; releasing special lets it go.
+	/// </summary>
+	public void State_Milla_Shield()
+	{
+		if (input.up)
+		{
+			specialAttackDirection = 45;
+		}
+		else if (input.down)
+		{
+			specialAttackDirection = -45;
+		}
+		else
+		{
+			specialAttackDirection = 0;
+		}
+		if (onGround)
+		{
+			input.left = false;
+			input.right = false;
+			ApplyGroundForces();
+			angle = groundAngle;
+		}
+		else
+		{
+			ApplyAirForces();
+			ApplyGravityForce();
+			if (inWater)
+			{
+				ApplyWaterForces();
+				velocity.y += 0.3f * FPStage.deltaTime;
+				if (velocity.y < -4.5f)
+				{
+					velocity.y = -4.5f;
+				}
+			}
+		}
+		if (input.attackPress)
+		{
+			SetPlayerAnimation("Attack", 0f, 0f);
+			state = State_Milla_Attack;
+		}
+		else if (!input.specialHold)
+		{
+			SetPlayerAnimation("ShieldRelease", 0f, 0f);
+			state = State_Milla_ShieldRelease;
+		}
+	}
+
+	public void State_Milla_ShieldRelease()
+	{
+		Action_Milla_ShotMovement();
+	}
+
+	public void State_Milla_Attack()
+	{
+		Action_Milla_ShotMovement();
+	}
+
+	/// <summary>
+	/// Shared body of the release and attack states: normal forces until the animation ends, then
+	/// back to the ground or air state.
+	/// </summary>
+	private void Action_Milla_ShotMovement()
+	{
+		if (onGround)
+		{
+			if (input.jumpPress)
+			{
+				Action_SoftJump();
+			}
+			else
+			{
+				ApplyGroundForces();
+				angle = groundAngle;
+			}
+			jumpAbilityFlag = false;
+		}
+		else
+		{
+			ApplyAirForces();
+			ApplyGravityForce();
+			RotatePlayerUpright();
+			if (!input.jumpHold && jumpReleaseFlag)
+			{
+				jumpReleaseFlag = false;
+				if (velocity.y > jumpRelease)
+				{
+					velocity.y = jumpRelease;
+				}
+			}
+			if (inWater)
+			{
+				ApplyWaterForces();
+				velocity.y += 0.3f * FPStage.deltaTime;
+				if (velocity.y < -4.5f)
+				{
+					velocity.y = -4.5f;
+				}
+			}
+		}
+		if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+		{
+			if (onGround)
+			{
+				state = State_Ground;
+			}
+			else
+			{
+				SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+				state = State_InAir;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Slow fall while jump is held: the fall speed never goes past 1. Releasing jump or landing
+	/// ends it.
+	/// </summary>
+	public void State_Milla_Float()
+	{
+		SetPlayerAnimation("Float", 0f, 0f);
+		if (onGround)
+		{
+			state = State_Ground;
+		}
+		else if (!input.jumpHold)
+		{
+			SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+			state = State_InAir;
+		}
+		else
+		{
+			ApplyAirForces();
+			ApplyGravityForce();
+			velocity.y = Mathf.Max(velocity.y, -1f);
+		}
+	}
+
+	public void AttackStats_Cyclone()
+	{
+		SetAttackStats(2f, 10f, new Vector2(4f, 2f));
+	}
+
+	public void AttackStats_CarolPunch()
+	{
+		SetAttackStats(1.5f, 10f, new Vector2(3f, 1f));
+	}
+
+	public void AttackStats_NeeraNeutral()
+	{
+		SetAttackStats(2f, 10f, new Vector2(3f, 0f));
+	}
+
+	public void AttackStats_NeeraUp()
+	{
+		SetAttackStats(3f, 15f, new Vector2(1f, 6f));
+	}
+
+	public void AttackStats_NeeraDown()
+	{
+		SetAttackStats(3f, 15f, new Vector2(1f, -6f));
+	}
+
+	public void AttackStats_NeeraForward()
+	{
+		SetAttackStats(3f, 15f, new Vector2(6f, 1f));
+	}
+
+	/// <summary>
+	/// Knockback is given facing right; its x is mirrored when facing left.
+	/// </summary>
+	private void SetAttackStats(float power, float enemyInvTime, Vector2 knockback)
+	{
+		attackPower = power;
+		attackEnemyInvTime = enemyInvTime;
+		attackKnockback = knockback;
+		if (direction == FPDirection.FACING_LEFT)
+		{
+			attackKnockback.x = -attackKnockback.x;
+		}
+	}
 }

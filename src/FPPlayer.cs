@@ -882,4 +882,813 @@ using UnityEngine.Serialization;
                 childSprite.yOffset = 0f;
             }
         }
+
+        // Object type id, shared by every player. It starts at -1 (no class) so that objects
+        // looking for players before one has registered find none.
+        public static int classID = -1;
+
+        // Character and inspector stats (set by the scene).
+        public FPCharacterID characterID;
+        public FPPlayer swapCharacter;
+        public float topSpeed;
+        public float acceleration;
+        public float deceleration;
+        public float airAceleration;
+        public float skidDeceleration;
+        public float skidThreshold;
+        public float gravityStrength;
+        public float jumpStrength;
+        public float jumpRelease;
+        public float climbingSpeed;
+        public float runThreshold;
+        public float fightStanceTime;
+        public float effectSpawnX;
+        public float effectSpawnY;
+        public FPHitBox hbTouch;
+        public bool useRotation;
+
+        // Health and resources.
+        public float health;
+        public float healthDamage;
+        public float energy;
+        public float millaCubeEnergy;
+        public int lives;
+        public int shieldHealth;
+        public FPPowerup[] powerups = new FPPowerup[0];
+
+        // Running state.
+        public FPPlayerInput input;
+        public FPObjectState attackStats;
+        public string currentAnimation = string.Empty;
+        public float genericTimer;
+        public float idleTimer;
+        public float invincibilityTime;
+        public float flashTime;
+        public float guardTime;
+        public float voiceTimer;
+        public float pushTimer;
+        public float hurtKnockbackX;
+        public float hurtKnockbackY;
+        public float attackPower;
+        public float attackEnemyInvTime;
+        public Vector2 attackKnockback;
+        public float specialAttackDirection;
+        public int nextAttack;
+        public int boostCount;
+        public bool combo;
+        public bool inWater;
+        public bool jumpReleaseFlag;
+        public bool jumpAbilityFlag;
+        public bool superArmor;
+        public bool hasSpecialItem;
+        public bool useSpecialItem;
+        public bool hasSwitchedAnimators;
+        public Vector2 jumpDiscStart;
+        public Vector2 jumpDiscEnd;
+
+        // Sprites, animators and audio.
+        public Animator animator;
+        public Animator childAnimator;
+        public FPChildSprite childSprite;
+        public Sprite[] debrisSprites;
+        public AudioSource[] audioChannel;
+
+        public AudioClip sfxJump;
+        public AudioClip sfxSkid;
+        public AudioClip sfxIdle;
+        public AudioClip sfxMove;
+        public AudioClip sfxGuard;
+        public AudioClip sfxHurt;
+        public AudioClip sfxKO;
+        public AudioClip sfxShieldHit;
+        public AudioClip sfxShieldBreak;
+        public AudioClip sfxBoostCharge;
+        public AudioClip sfxBoostLaunch;
+        public AudioClip sfxCyclone;
+        public AudioClip sfxDivekick1;
+        public AudioClip sfxPounce;
+        public AudioClip sfxRolling;
+        public AudioClip sfxWallCling;
+
+        public AudioClip vaKO;
+        public AudioClip[] vaAttack;
+        public AudioClip[] vaHardAttack;
+        public AudioClip[] vaItemGet;
+        public AudioClip[] vaSpecialA;
+        public AudioClip[] vaSpecialB;
+        public AudioClip[] vaHit;
+        public AudioClip[] vaRevive;
+        public AudioClip[] vaClear;
+
+        public void Start()
+        {
+            base.Start();
+            classID = FPStage.RegisterObjectType(this.gameObject, this.GetType().Name, FPObjectType.NEUTRAL);
+            this.objectID = classID;
+
+            if (FPCamera.stageCamera.targetPlayer == null)
+                FPCamera.stageCamera.targetPlayer = this;
+
+            if (state == null)
+                state = State_InAir;
+        }
+
+        public void Update()
+        {
+            this.input.up = Input.GetButton("Up");
+            this.input.down = Input.GetButton("Down");
+            this.input.left = Input.GetButton("Left");
+            this.input.right = Input.GetButton("Right");
+            this.input.jumpPress = Input.GetButtonDown("Jump");
+            this.input.jumpHold = Input.GetButton("Jump");
+            this.input.attackPress = Input.GetButtonDown("Attack");
+            this.input.attackHold = Input.GetButton("Attack");
+            this.input.specialPress = Input.GetButtonDown("Special");
+            this.input.specialHold = Input.GetButton("Special");
+            this.input.guardPress = Input.GetButtonDown("Guard");
+            this.input.guardHold = Input.GetButton("Guard");
+
+            state();
+            this.Process360Movement();
+
+            this.invincibilityTime = Mathf.Max(this.invincibilityTime - FPStage.deltaTime, 0f);
+            this.flashTime = Mathf.Max(this.flashTime - FPStage.deltaTime, 0f);
+            this.guardTime = Mathf.Max(this.guardTime - FPStage.deltaTime, 0f);
+            this.voiceTimer = Mathf.Max(this.voiceTimer - FPStage.deltaTime, 0f);
+
+            // Energy refills at 0.5 per frame, so an empty bar is full again after 200 frames.
+            this.energy = Mathf.Min(this.energy + 0.5f * FPStage.deltaTime, 100f);
+        }
+
+        // Plays an animation only when it is not the current one; clearing currentAnimation
+        // forces a restart. A new animation starts at normal speed (callers that want another
+        // speed set it afterwards), so a slowed clip such as Digging does not slow the next one.
+        public void SetPlayerAnimation(string name, float start = 0f, float childStart = 0f)
+        {
+            if (this.currentAnimation == name)
+                return;
+
+            this.currentAnimation = name;
+            this.animator.speed = 1f;
+            this.animator.Play(name, -1, start);
+
+            if (this.childAnimator != null)
+            {
+                this.childAnimator.speed = 1f;
+                this.childAnimator.Play(name, -1, childStart);
+            }
+        }
+
+        public void ApplyGroundForces()
+        {
+            if (this.input.right)
+            {
+                this.direction = FPDirection.FACING_RIGHT;
+                if (this.groundVel < -this.skidThreshold)
+                    this.groundVel += this.skidDeceleration * FPStage.deltaTime;
+                else if (this.groundVel < this.topSpeed)
+                    this.groundVel = Mathf.Min(this.groundVel + this.acceleration * FPStage.deltaTime, this.topSpeed);
+            }
+            else if (this.input.left)
+            {
+                this.direction = FPDirection.FACING_LEFT;
+                if (this.groundVel > this.skidThreshold)
+                    this.groundVel -= this.skidDeceleration * FPStage.deltaTime;
+                else if (this.groundVel > -this.topSpeed)
+                    this.groundVel = Mathf.Max(this.groundVel - this.acceleration * FPStage.deltaTime, -this.topSpeed);
+            }
+            else if (this.groundVel > 0f)
+            {
+                this.groundVel = Mathf.Max(this.groundVel - this.deceleration * FPStage.deltaTime, 0f);
+            }
+            else if (this.groundVel < 0f)
+            {
+                this.groundVel = Mathf.Min(this.groundVel + this.deceleration * FPStage.deltaTime, 0f);
+            }
+        }
+
+        public void ApplyAirForces()
+        {
+            if (this.input.right)
+            {
+                this.direction = FPDirection.FACING_RIGHT;
+                if (this.velocity.x < this.topSpeed)
+                    this.velocity.x = Mathf.Min(this.velocity.x + this.airAceleration * FPStage.deltaTime, this.topSpeed);
+            }
+            else if (this.input.left)
+            {
+                this.direction = FPDirection.FACING_LEFT;
+                if (this.velocity.x > -this.topSpeed)
+                    this.velocity.x = Mathf.Max(this.velocity.x - this.airAceleration * FPStage.deltaTime, -this.topSpeed);
+            }
+        }
+
+        // gravityStrength is negative; the fall speed is capped at 24.
+        public void ApplyGravityForce()
+        {
+            this.velocity.y = Mathf.Max(this.velocity.y + this.gravityStrength * FPStage.deltaTime, -24f);
+        }
+
+        // Water keeps 95% of the speed per frame.
+        public void ApplyWaterForces()
+        {
+            float keep = Mathf.Pow(0.95f, FPStage.deltaTime);
+            this.velocity.x = this.velocity.x * keep;
+            this.velocity.y = this.velocity.y * keep;
+        }
+
+        // Turns back toward upright by 5 degrees per frame.
+        public void RotatePlayerUpright()
+        {
+            if (this.angle > 0f)
+                this.angle = Mathf.Max(this.angle - 5f * FPStage.deltaTime, 0f);
+            else if (this.angle < 0f)
+                this.angle = Mathf.Min(this.angle + 5f * FPStage.deltaTime, 0f);
+        }
+
+        public void Action_Jump()
+        {
+            this.Action_SoftJump();
+            SetPlayerAnimation("Jumping");
+            state = State_InAir;
+        }
+
+        // A jump that keeps the current animation and state.
+        public void Action_SoftJump()
+        {
+            this.onGround = false;
+            this.velocity.x = this.groundVel;
+            this.velocity.y = this.jumpStrength;
+            this.jumpReleaseFlag = true;
+            Action_PlaySoundUninterruptable(this.sfxJump);
+        }
+
+        public void Action_Guard()
+        {
+            state = State_Guard;
+            this.guardTime = 30f;
+
+            if (!IsPowerupActive(FPPowerup.NO_GUARDING))
+            {
+                this.flashTime = 15f;
+                this.invincibilityTime = Mathf.Max(this.invincibilityTime, 15f);
+            }
+        }
+
+        public bool IsPowerupActive(FPPowerup powerup)
+        {
+            for (int i = 0; i < this.powerups.Length; i++)
+            {
+                if (this.powerups[i] == powerup)
+                    return true;
+            }
+
+            return false;
+        }
+
+        // Channel 1 plays one sound at a time and does not restart a sound that is still playing.
+        public void Action_PlaySound(AudioClip clip)
+        {
+            if (this.audioChannel[1].clip == clip && this.audioChannel[1].isPlaying)
+                return;
+
+            this.audioChannel[1].clip = clip;
+            this.audioChannel[1].Play();
+        }
+
+        public void Action_PlaySoundUninterruptable(AudioClip clip)
+        {
+            this.audioChannel[2].PlayOneShot(clip);
+        }
+
+        public void Action_StopSound()
+        {
+            this.audioChannel[1].Stop();
+        }
+
+        public void Action_PlayVoice(AudioClip clip)
+        {
+            this.audioChannel[0].Stop();
+            this.audioChannel[0].PlayOneShot(clip);
+        }
+
+        // Plays a random clip of the va<name> array.
+        public void Action_PlayVoiceArray(string name)
+        {
+            AudioClip[] clips = null;
+
+            switch (name)
+            {
+                case "Attack": clips = this.vaAttack; break;
+                case "HardAttack": clips = this.vaHardAttack; break;
+                case "ItemGet": clips = this.vaItemGet; break;
+                case "SpecialA": clips = this.vaSpecialA; break;
+                case "SpecialB": clips = this.vaSpecialB; break;
+                case "Hit": clips = this.vaHit; break;
+                case "Revive": clips = this.vaRevive; break;
+                case "Clear": clips = this.vaClear; break;
+                case "KO": clips = new AudioClip[] { this.vaKO }; break;
+            }
+
+            if (clips != null && clips.Length > 0)
+                Action_PlayVoice(clips[Random.Range(0, clips.Length)]);
+        }
+
+        public void Action_StopVoice()
+        {
+            this.audioChannel[0].Stop();
+        }
+
+        private void Action_CharacterGroundMoves()
+        {
+            switch (this.characterID)
+            {
+                case FPCharacterID.LILAC: this.Action_Lilac_GroundMoves(); break;
+                case FPCharacterID.CAROL: this.Action_Carol_GroundMoves(); break;
+                case FPCharacterID.BIKECAROL: this.Action_Carol_GroundMoves(); break;
+                case FPCharacterID.MILLA: this.Action_Milla_GroundMoves(); break;
+                case FPCharacterID.NEERA: this.Action_Neera_GroundMoves(); break;
+            }
+        }
+
+        private void Action_CharacterAirMoves()
+        {
+            switch (this.characterID)
+            {
+                case FPCharacterID.LILAC: this.Action_Lilac_AirMoves(); break;
+                case FPCharacterID.CAROL: this.Action_Carol_AirMoves(); break;
+                case FPCharacterID.BIKECAROL: this.Action_Carol_AirMoves(); break;
+                case FPCharacterID.MILLA: this.Action_Milla_AirMoves(); break;
+                case FPCharacterID.NEERA: this.Action_Neera_AirMoves(); break;
+            }
+        }
+
+        // Lands from the air: control returns on the ground.
+        private void Action_Land()
+        {
+            state = State_Ground;
+            this.jumpAbilityFlag = false;
+
+            if (Mathf.Abs(this.groundVel) >= this.runThreshold)
+                SetPlayerAnimation("Running");
+            else
+                SetPlayerAnimation("Idle");
+        }
+
+        public void State_Ground()
+        {
+            if (!this.onGround)
+            {
+                SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+                state = State_InAir;
+                return;
+            }
+
+            if (this.input.jumpPress)
+            {
+                Action_Jump();
+                return;
+            }
+
+            ApplyGroundForces();
+            angle = groundAngle;
+            this.jumpAbilityFlag = false;
+
+            if (Mathf.Abs(this.groundVel) >= this.runThreshold)
+            {
+                SetPlayerAnimation("Running");
+            }
+            else if (Mathf.Abs(this.groundVel) > 0f)
+            {
+                SetPlayerAnimation("Walking");
+            }
+            else
+            {
+                // A negative idleTimer (set by attacks) holds the fight stance until it reaches 0.
+                this.idleTimer += FPStage.deltaTime;
+                if (this.idleTimer < 0f)
+                    SetPlayerAnimation("FightStance");
+                else
+                    SetPlayerAnimation("Idle");
+            }
+
+            if (this.input.down && Mathf.Abs(this.groundVel) <= 3f)
+            {
+                SetPlayerAnimation("Crouching");
+                state = State_Crouching;
+            }
+            else if (this.input.up && this.groundVel == 0f)
+            {
+                SetPlayerAnimation("LookUp");
+                state = State_LookUp;
+            }
+
+            Action_CharacterGroundMoves();
+        }
+
+        public void State_InAir()
+        {
+            if (this.onGround)
+            {
+                Action_Land();
+                return;
+            }
+
+            ApplyAirForces();
+            ApplyGravityForce();
+            RotatePlayerUpright();
+
+            if (!input.jumpHold && jumpReleaseFlag)
+            {
+                jumpReleaseFlag = false;
+                if (velocity.y > jumpRelease)
+                    velocity.y = jumpRelease;
+            }
+
+            if (inWater)
+            {
+                ApplyWaterForces();
+                velocity.y += 0.3f * FPStage.deltaTime;
+                if (velocity.y < -4.5f)
+                    velocity.y = -4.5f;
+
+                state = State_Swimming;
+            }
+
+            Action_CharacterAirMoves();
+        }
+
+        public void State_Crouching()
+        {
+            input.left = false;
+            input.right = false;
+
+            if (!this.onGround)
+            {
+                SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+                state = State_InAir;
+                return;
+            }
+
+            ApplyGroundForces();
+            angle = groundAngle;
+
+            // The crouch-down clip hands over to its loop; currentAnimation stays "Crouching".
+            if (this.currentAnimation == "Crouching" && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+                this.animator.Play("Crouching_Loop");
+
+            if (!this.input.down)
+                state = State_Ground;
+
+            Action_CharacterGroundMoves();
+        }
+
+        public void State_LookUp()
+        {
+            if (!this.onGround)
+            {
+                SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+                state = State_InAir;
+                return;
+            }
+
+            ApplyGroundForces();
+            angle = groundAngle;
+
+            if (FPCamera.stageCamera.targetPlayer == this)
+            {
+                FPCamera.stageCamera.lookOffsetY = FPCamera.stageCamera.lookUpSize;
+            }
+
+            if (!this.input.up || this.groundVel != 0f)
+                state = State_Ground;
+
+            Action_CharacterGroundMoves();
+        }
+
+        public void State_Swimming()
+        {
+            if (this.onGround)
+            {
+                Action_Land();
+                return;
+            }
+
+            if (!this.inWater)
+            {
+                SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+                state = State_InAir;
+                return;
+            }
+
+            ApplyAirForces();
+            ApplyGravityForce();
+            ApplyWaterForces();
+            RotatePlayerUpright();
+
+            // In water, a small upward push plus a fall cap of -4.5 slow descent.
+            velocity.y += 0.3f * FPStage.deltaTime;
+            if (velocity.y < -4.5f)
+                velocity.y = -4.5f;
+
+            // Each jump press is a swim stroke of half a jump; it restarts the stroke animation.
+            if (this.input.jumpPress)
+            {
+                this.velocity.y = this.jumpStrength * 0.5f;
+                this.currentAnimation = string.Empty;
+                SetPlayerAnimation("Swimming");
+            }
+            else
+            {
+                Action_CharacterAirMoves();
+            }
+        }
+
+        public void State_Lilac_HairWhip()
+        {
+            if (this.onGround)
+            {
+                if (this.currentAnimation == "CrouchAttack")
+                {
+                    input.left = false;
+                    input.right = false;
+                }
+
+                if (input.jumpPress)
+                {
+                    Action_SoftJump();
+                }
+                else
+                {
+                    ApplyGroundForces();
+                    angle = groundAngle;
+                }
+
+                this.jumpAbilityFlag = false;
+            }
+            else
+            {
+                ApplyAirForces();
+                ApplyGravityForce();
+                RotatePlayerUpright();
+
+                if (!input.jumpHold && jumpReleaseFlag)
+                {
+                    jumpReleaseFlag = false;
+                    if (velocity.y > jumpRelease)
+                        velocity.y = jumpRelease;
+                }
+
+                if (inWater)
+                {
+                    ApplyWaterForces();
+                    velocity.y += 0.3f * FPStage.deltaTime;
+                    if (velocity.y < -4.5f)
+                        velocity.y = -4.5f;
+                }
+            }
+
+            // The crouch attack runs genericTimer up from -20 and then returns to the crouch.
+            if (this.currentAnimation == "CrouchAttack")
+            {
+                this.genericTimer += FPStage.deltaTime;
+                if (this.genericTimer >= 0f)
+                {
+                    this.genericTimer = 0f;
+                    state = State_Crouching;
+                    SetPlayerAnimation("Crouching_Loop", 0f, 0f);
+                }
+
+                return;
+            }
+
+            // A repeated press counts as a combo once 1% of the hit has played; the next hit
+            // starts at 75%.
+            if (input.attackPress && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 0.01f)
+                this.combo = true;
+
+            if (this.combo && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 0.75f)
+            {
+                this.combo = false;
+
+                if (this.onGround && Mathf.Abs(this.groundVel) < 4f)
+                {
+                    if (this.nextAttack > 1 && this.nextAttack < 4)
+                    {
+                        SetPlayerAnimation("HairWhip" + this.nextAttack);
+                        this.nextAttack++;
+                    }
+                    else
+                    {
+                        SetPlayerAnimation("HairWhip1");
+                        this.nextAttack = 2;
+                    }
+                }
+                else
+                {
+                    if (this.nextAttack > 1 && this.nextAttack < 4)
+                    {
+                        SetPlayerAnimation("AirAttack" + this.nextAttack);
+                        this.nextAttack++;
+                    }
+                    else
+                    {
+                        SetPlayerAnimation("AirAttack");
+                        this.nextAttack = 2;
+                    }
+                }
+            }
+
+            if (!this.combo && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+            {
+                if (this.onGround)
+                {
+                    if (input.down && Mathf.Abs(this.groundVel) <= 3f)
+                    {
+                        state = State_Crouching;
+                        SetPlayerAnimation("Crouching_Loop", 0f, 0f);
+                    }
+                    else
+                    {
+                        state = State_Ground;
+                    }
+                }
+                else
+                {
+                    SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+                    state = State_InAir;
+                }
+            }
+        }
+
+        public void State_Lilac_Uppercut()
+        {
+            if (this.onGround)
+            {
+                // From the ground the uppercut lifts off once, on its first frame.
+                if (this.genericTimer == 0f)
+                {
+                    this.onGround = false;
+                    this.velocity.x = this.groundVel;
+                    this.velocity.y = this.jumpStrength;
+                    this.jumpReleaseFlag = true;
+                }
+                else
+                {
+                    ApplyGroundForces();
+                    angle = groundAngle;
+                }
+            }
+            else
+            {
+                ApplyAirForces();
+                ApplyGravityForce();
+                RotatePlayerUpright();
+                Action_Lilac_AirMoves();
+            }
+
+            this.genericTimer += FPStage.deltaTime;
+
+            if (state == State_Lilac_Uppercut && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+            {
+                if (this.onGround)
+                {
+                    state = State_Ground;
+                }
+                else
+                {
+                    SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+                    state = State_InAir;
+                }
+            }
+        }
+
+        public void State_Lilac_Cyclone()
+        {
+            childSprite.angle += 30f * FPStage.deltaTime;
+            childSprite.xOffset = 0f;
+            childSprite.yOffset = 0f;
+
+            if (this.onGround)
+            {
+                ApplyGroundForces();
+                angle = groundAngle;
+            }
+            else
+            {
+                ApplyAirForces();
+                ApplyGravityForce();
+            }
+
+            if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+            {
+                childSprite.angle = 0f;
+
+                if (this.onGround)
+                {
+                    state = State_Ground;
+                }
+                else
+                {
+                    SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+                    state = State_InAir;
+                }
+            }
+        }
+
+        // The divekick stalls in the air for 10 frames, then dives down and forward.
+        public void State_Lilac_DivekickPt1()
+        {
+            SetPlayerAnimation("Divekick1");
+            this.velocity.x = this.velocity.x * 0.9f;
+            this.velocity.y = 0f;
+
+            this.genericTimer += FPStage.deltaTime;
+            if (this.genericTimer >= 10f)
+            {
+                if (this.direction == FPDirection.FACING_RIGHT)
+                    this.velocity.x = 10f;
+                else
+                    this.velocity.x = -10f;
+                this.velocity.y = -10f;
+
+                SetPlayerAnimation("Divekick2");
+                this.genericTimer = 0f;
+                state = State_Lilac_DivekickPt2;
+            }
+        }
+
+        public void State_Lilac_DivekickPt2()
+        {
+            if (this.onGround)
+            {
+                this.groundVel = this.velocity.x;
+                state = State_Ground;
+            }
+        }
+
+        // The charge slows the player and aims by the stick; after 30 frames, or on release after
+        // 10, Lilac launches at 16 along the aim.
+        public void State_Lilac_DragonBoostPt1()
+        {
+            this.velocity.x = this.velocity.x * 0.9f;
+            this.velocity.y = this.velocity.y * 0.9f;
+            this.groundVel = this.groundVel * 0.9f;
+            SetPlayerAnimation("DragonBoostCharge");
+
+            if (input.right)
+                this.direction = FPDirection.FACING_RIGHT;
+            else if (input.left)
+                this.direction = FPDirection.FACING_LEFT;
+
+            if (input.up && !input.down)
+            {
+                if (!(input.right || input.left))
+                    specialAttackDirection = 90;
+                else
+                    specialAttackDirection = 45;
+            }
+            else if (input.down && !input.up)
+            {
+                if (!(input.right || input.left))
+                    specialAttackDirection = -90;
+                else
+                    specialAttackDirection = -45;
+            }
+            else
+            {
+                specialAttackDirection = 0;
+            }
+
+            this.genericTimer += FPStage.deltaTime;
+            if (this.genericTimer >= 30f || (!input.specialHold && this.genericTimer >= 10f))
+            {
+                this.energy = 0f;
+                SetPlayerAnimation("DragonBoost");
+                Action_PlaySoundUninterruptable(this.sfxBoostLaunch);
+
+                this.velocity.x = Mathf.Cos(Mathf.Deg2Rad * specialAttackDirection) * 16f;
+                this.velocity.y = Mathf.Sin(Mathf.Deg2Rad * specialAttackDirection) * 16f;
+                if (this.direction == FPDirection.FACING_LEFT)
+                    this.velocity.x = -this.velocity.x;
+
+                this.groundVel = this.velocity.x;
+                this.onGround = false;
+                this.genericTimer = 0f;
+                state = State_Lilac_DragonBoostPt2;
+            }
+        }
+
+        // The flight keeps its speed without gravity for 30 frames and holds energy empty.
+        public void State_Lilac_DragonBoostPt2()
+        {
+            this.energy = 0f;
+            this.genericTimer += FPStage.deltaTime;
+
+            if (this.colliderWall != null || this.genericTimer >= 30f)
+            {
+                SetPlayerAnimation("Jumping", 0.5f, 0.5f);
+                state = State_InAir;
+            }
+        }
     }

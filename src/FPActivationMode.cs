@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public enum FPActivationMode {
+	ALWAYS_ACTIVE
+}

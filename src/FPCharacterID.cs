@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum FPCharacterID {
+	LILAC,
+	CAROL,
+	BIKECAROL,
+	MILLA,
+	NEERA
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum FPDirection {
+	FACING_LEFT,
+	FACING_RIGHT
+}

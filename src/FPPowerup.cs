@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum FPPowerup {
+	EASY_GUARDING,
+	DOUBLE_DAMAGE,
+	NO_REVIVALS,
+	FULL_REVIVALS,
+	NO_GUARDING
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public enum FPStageState {
+	STATE_RUNNING,
+	STATE_PAUSED
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class Spark : FPBaseObject {
+	public static int classID = -1;
+	Animator animator;
+
+	void Start () {
+		animator = GetComponent<Animator>();
+		base.Start ();
+		classID = FPStage.RegisterObjectType(this.gameObject, this.GetType().Name, FPObjectType.EFFECT);
+		objectID = classID;
+	}
+
+	public override void ObjectCreated () {
+		activationMode = FPActivationMode.ALWAYS_ACTIVE;
+		animator.Play ("Spark", -1, 0.0f);
+	}
+
+	void Update () {
+		position.x += velocity.x * FPStage.deltaTime;
+		position.y += velocity.y * FPStage.deltaTime;
+
+		// Removed once the animation has played through.
+		if (animator.GetCurrentAnimatorStateInfo (0).normalizedTime >= 1.0f) {
+			FPStage.DestroyStageObject(this);
+		}
+	}
+}
