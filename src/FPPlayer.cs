@@ -1183,11 +1183,6 @@ using UnityEngine.Serialization;
                 case "HardAttack": clips = this.vaHardAttack; break;
                 case "ItemGet": clips = this.vaItemGet; break;
                 case "SpecialA": clips = this.vaSpecialA; break;
-                case "SpecialB": clips = this.vaSpecialB; break;
-                case "Hit": clips = this.vaHit; break;
-                case "Revive": clips = this.vaRevive; break;
-                case "Clear": clips = this.vaClear; break;
-                case "KO": clips = new AudioClip[] { this.vaKO }; break;
             }
 
             if (clips != null && clips.Length > 0)

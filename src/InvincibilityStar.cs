@@ -39,7 +39,7 @@ public class InvincibilityStar : FPBaseObject {
 				distance -= 5.0f * FPStage.deltaTime;
 				if(distance <= 0){
 					position.x = parentObject.position.x - Mathf.Cos(Mathf.Deg2Rad * rotation) * 24.0f;
-					position.y = parentObject.position.y +  distance * distance * 0.015f;
+					position.y = parentObject.position.y -  distance * distance * 0.015f;
 					if(distance < -200){
 						FPStage.DestroyStageObject(this);
 					}
