@@ -772,33 +772,7 @@ public partial class FPPlayer : FPBase360 {
 		}
 		genericTimer += FPStage.deltaTime;
 		
-		if(onGround) {
-			if(input.jumpPress) {
-				Action_SoftJump();
-			}
-			else {
-				ApplyGroundForces();
-				angle = groundAngle;
-			}
-			
-			jumpAbilityFlag = false;
-		}
-		else {
-			ApplyAirForces();
-			ApplyGravityForce();
-			RotatePlayerUpright();
-			
-			if(!input.jumpHold && jumpReleaseFlag) {
-				jumpReleaseFlag = false;
-				if(velocity.y > jumpRelease) {velocity.y = jumpRelease;}
-			}
-			
-			if(inWater) {
-				ApplyWaterForces();
-				velocity.y += 0.30f * FPStage.deltaTime;
-				if(velocity.y < -4.5f) {velocity.y = -4.5f;}
-			}
-		}
+		ApplyAttackForces();
 		
 		if(animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1.0f) {
 			if(onGround) {

@@ -778,42 +778,7 @@ public partial class FPPlayer : FPBase360
 	/// </summary>
 	private void Action_Milla_ShotMovement()
 	{
-		if (onGround)
-		{
-			if (input.jumpPress)
-			{
-				Action_SoftJump();
-			}
-			else
-			{
-				ApplyGroundForces();
-				angle = groundAngle;
-			}
-			jumpAbilityFlag = false;
-		}
-		else
-		{
-			ApplyAirForces();
-			ApplyGravityForce();
-			RotatePlayerUpright();
-			if (!input.jumpHold && jumpReleaseFlag)
-			{
-				jumpReleaseFlag = false;
-				if (velocity.y > jumpRelease)
-				{
-					velocity.y = jumpRelease;
-				}
-			}
-			if (inWater)
-			{
-				ApplyWaterForces();
-				velocity.y += 0.3f * FPStage.deltaTime;
-				if (velocity.y < -4.5f)
-				{
-					velocity.y = -4.5f;
-				}
-			}
-		}
+		ApplyAttackForces();
 		if (animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
 		{
 			if (onGround)

@@ -1106,6 +1106,48 @@ using UnityEngine.Serialization;
                 this.angle = Mathf.Min(this.angle + 5f * FPStage.deltaTime, 0f);
         }
 
+        // The forces of an attack state, as the given attack states apply them: on the ground a
+        // jump press soft-jumps, else ground forces; in the air, air forces, gravity, the jump
+        // release cut and water.
+        private void ApplyAttackForces()
+        {
+            if (this.onGround)
+            {
+                if (input.jumpPress)
+                {
+                    Action_SoftJump();
+                }
+                else
+                {
+                    ApplyGroundForces();
+                    angle = groundAngle;
+                }
+
+                this.jumpAbilityFlag = false;
+            }
+            else
+            {
+                ApplyAirForces();
+                ApplyGravityForce();
+                RotatePlayerUpright();
+
+                if (!input.jumpHold && jumpReleaseFlag)
+                {
+                    jumpReleaseFlag = false;
+                    if (velocity.y > jumpRelease)
+                        velocity.y = jumpRelease;
+                }
+
+                if (inWater)
+                {
+                    ApplyWaterForces();
+                    velocity.y += 0.3f * FPStage.deltaTime;
+                    if (velocity.y < -4.5f)
+                        velocity.y = -4.5f;
+                }
+            }
+        }
+
         public void Action_Jump()
         {
             this.Action_SoftJump();
@@ -1401,47 +1443,14 @@ using UnityEngine.Serialization;
 
         public void State_Lilac_HairWhip()
         {
-            if (this.onGround)
+            // The crouch attack holds still on the ground.
+            if (this.onGround && this.currentAnimation == "CrouchAttack")
             {
-                if (this.currentAnimation == "CrouchAttack")
-                {
-                    input.left = false;
-                    input.right = false;
-                }
-
-                if (input.jumpPress)
-                {
-                    Action_SoftJump();
-                }
-                else
-                {
-                    ApplyGroundForces();
-                    angle = groundAngle;
-                }
-
-                this.jumpAbilityFlag = false;
+                input.left = false;
+                input.right = false;
             }
-            else
-            {
-                ApplyAirForces();
-                ApplyGravityForce();
-                RotatePlayerUpright();
 
-                if (!input.jumpHold && jumpReleaseFlag)
-                {
-                    jumpReleaseFlag = false;
-                    if (velocity.y > jumpRelease)
-                        velocity.y = jumpRelease;
-                }
-
-                if (inWater)
-                {
-                    ApplyWaterForces();
-                    velocity.y += 0.3f * FPStage.deltaTime;
-                    if (velocity.y < -4.5f)
-                        velocity.y = -4.5f;
-                }
-            }
+            ApplyAttackForces();
 
             // The crouch attack runs genericTimer up from -20 and then returns to the crouch.
             if (this.currentAnimation == "CrouchAttack")
