@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -220,11 +219,7 @@ namespace StageHost
 		{
 			if (newest.TryGetValue(type, out Component known))
 				return known;
-			MethodInfo find = typeof(UnityEngine.Object).GetMethods().First(m => m.Name == "FindObjectsOfType" && m.IsGenericMethodDefinition && m.GetParameters().Length == 0);
-			Component last = null;
-			foreach (object o in (IEnumerable)find.MakeGenericMethod(type).Invoke(null, null))
-				last = (Component)o;
-			return last;
+			return Live<Component>().LastOrDefault(type.IsInstanceOfType);
 		}
 
 		/// <summary>

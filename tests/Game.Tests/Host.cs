@@ -26,6 +26,12 @@ namespace Game.Tests
 			return Run(out _, lines);
 		}
 
+		// How many times part stands in text.
+		public static int Count(string text, string part)
+		{
+			return text.Split(part).Length - 1;
+		}
+
 		public static string State(this Scene scene)
 		{
 			return scene.player.state.Method.Name;

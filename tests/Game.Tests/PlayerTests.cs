@@ -6,11 +6,6 @@ namespace Game.Tests
 {
 	public class PlayerTests
 	{
-		static int Count(string output, string what)
-		{
-			return output.Split(what).Length - 1;
-		}
-
 		// Eight separate presses of jump.
 		static void Mash(Scene s)
 		{
@@ -102,7 +97,7 @@ namespace Game.Tests
 			Scene s = Host.Run("player LILAC", "- x40", "set health 0", "call Action_Hurt", "-");
 			Assert.Equal("State_KO", s.State());
 			Assert.Equal(0.25f, FPStage.gameSpeed);
-			Assert.Equal(5, Count(s.Run("- x80"), "  Dust "));
+			Assert.Equal(5, Host.Count(s.Run("- x80"), "  Dust "));
 			Assert.Equal(1f, FPStage.gameSpeed);
 			s.Run("- x10");
 			Assert.Equal("KO_Bounce", s.player.currentAnimation);
@@ -126,8 +121,8 @@ namespace Game.Tests
 			string o = s.Run("-");
 			Assert.Equal(FPCharacterID.CAROL, s.player.characterID);
 			Assert.Equal(8f, s.player.jumpStrength);
-			Assert.Equal(4, Count(o, "  Debris "));
-			Assert.Equal(1, Count(o, "  Explosion "));
+			Assert.Equal(4, Host.Count(o, "  Debris "));
+			Assert.Equal(1, Host.Count(o, "  Explosion "));
 			Assert.False(s.player.audioChannel[3].isPlaying || s.player.audioChannel[4].isPlaying);
 		}
 
@@ -135,7 +130,7 @@ namespace Game.Tests
 		public void VictoryPosesOnceLiftsTheCameraAndDropsTheBike()
 		{
 			Scene s = Host.Run("player BIKECAROL", "- x40", "state State_Victory");
-			Assert.Equal(1, Count(s.Run("- x5"), "audio: vaClear"));
+			Assert.Equal(1, Host.Count(s.Run("- x5"), "audio: vaClear"));
 			Assert.Equal("Victory", s.player.currentAnimation);
 			Assert.Equal(s.player.position.y + 60f, FPCamera.stageCamera.transform.position.y);
 			Assert.Same(s.player, s.Newest<CarolJumpDisc>().parentObject);
@@ -149,7 +144,7 @@ namespace Game.Tests
 			Assert.Equal("Idle", s.player.currentAnimation);
 			Assert.Contains("audio: sfx10", s.Run("-"));
 			Assert.Equal("ItemGet", s.player.currentAnimation);
-			Assert.Equal(1, Count(s.Run("- x68"), "audio: vaItemGet"));
+			Assert.Equal(1, Host.Count(s.Run("- x68"), "audio: vaItemGet"));
 			Assert.Equal("State_ItemGet", s.State());
 			s.Run("-");
 			Assert.Equal("State_Ground", s.State());

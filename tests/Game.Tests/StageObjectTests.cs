@@ -22,11 +22,6 @@ namespace Game.Tests
 			return System.MathF.Sqrt((a.x - x) * (a.x - x) + (a.y - y) * (a.y - y));
 		}
 
-		static int Count(string text, string part)
-		{
-			return text.Split(part).Length - 1;
-		}
-
 		[Fact]
 		public void PushBlockCarriesIsPushedAndSlamsOffLedge()
 		{
@@ -40,7 +35,7 @@ namespace Game.Tests
 			Assert.True(b.position.x > 170f);
 			o = Go(s, "- x30");
 			Assert.Equal(36f, b.position.y);
-			Assert.Equal(1, Count(o, "audio: sfxSlam"));
+			Assert.Equal(1, Host.Count(o, "audio: sfxSlam"));
 		}
 
 		[Fact]
@@ -54,7 +49,7 @@ namespace Game.Tests
 			string g = Go(s, "set FPPusher.hbTouch.visible true", "gizmos");
 			Assert.Contains("cube (0, 32, 0) size (100, 100, 1)", g);
 			Assert.Contains("line (-50, 82, 0) -> (50, 82, 0)", g);
-			Assert.Equal(4, Count(g, "line "));
+			Assert.Equal(4, Host.Count(g, "line "));
 		}
 
 		[Fact]
