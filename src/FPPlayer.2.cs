@@ -373,6 +373,7 @@ public partial class FPPlayer : FPBase360 {
 				}
 				
 				velocity.y = Mathf.Max(velocity.y,3);
+				state = State_InAir;
 			}
 			else if (characterID == FPCharacterID.BIKECAROL) {
 				SetPlayerAnimation("WildClawAir",0,0);
@@ -387,9 +388,6 @@ public partial class FPPlayer : FPBase360 {
 			}
 			
 			
-			// This runs after the BIKECAROL branch, so the Punch state set there is replaced by
-			// InAir straight away; the WildClawAir animation and combo reset still apply.
-			state = State_InAir;
 			jumpAbilityFlag = true;
 			
 			Action_PlaySoundUninterruptable(sfxPounce);

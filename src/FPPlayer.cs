@@ -287,15 +287,15 @@ using UnityEngine.Serialization;
         {
             this.invincibilityTime = Mathf.Max(this.invincibilityTime, 5f);
 
-            // Velocity is zeroed before attackPower and attackKnockback read it, so attackPower is
-            // always 3 and knockback x is always 4.5, negated when facing left.
-            this.velocity.x = 0f;
-            this.velocity.y = 0f;
+            // Attack stats come from the speed the ball entered with; knockback x is negated when
+            // facing left. The velocity is then held at zero.
             this.attackPower = 3f + Mathf.Abs(this.velocity.x / 7.5f);
             this.attackEnemyInvTime = 5f;
             this.attackKnockback.x = Mathf.Max(Mathf.Abs(this.velocity.x * 1.5f), 4.5f);
             if (this.direction == FPDirection.FACING_LEFT)
                 this.attackKnockback.x = -this.attackKnockback.x;
+            this.velocity.x = 0f;
+            this.velocity.y = 0f;
         }
 
         public void State_KO()

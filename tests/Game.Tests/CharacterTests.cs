@@ -114,8 +114,9 @@ namespace Game.Tests
 			Assert.Equal("State_Carol_Wall Wall", Do(Wall("CAROL")));
 			s = On("BIKECAROL 0 1000");
 			Assert.Equal("State_Carol_Punch WildClaw", Do(s, "down attack"));
-			Assert.Equal("State_InAir WildClawAir", Do(s, "- x30", "jump"));
+			Assert.Equal("State_Carol_Punch WildClawAir", Do(s, "- x30", "jump"));
 			Assert.Equal(5.25f, s.player.velocity.y);
+			Assert.Equal("State_InAir Jumping", Do(s, "- x30"));
 			s = Wall("BIKECAROL");
 			Assert.Contains("audio: sfxBoostLaunch", s.Run("right guard"));
 			Assert.Equal(12f, s.player.velocity.y);

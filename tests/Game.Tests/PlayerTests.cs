@@ -151,14 +151,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void BallHasFixedAttackStatsMirroredFacingLeft()
+		public void BallTakesAttackStatsFromItsEntrySpeedMirroredFacingLeft()
 		{
-			Scene s = Host.Run("player LILAC", "- x40", "set direction FACING_RIGHT", "state State_Ball", "-");
+			Scene s = Host.Run("player LILAC", "- x40", "right x20", "state State_Ball", "-");
+			Assert.Equal(3f + 4f / 7.5f, s.player.attackPower, 3);
+			Assert.Equal(6f, s.player.attackKnockback.x, 3);
+			s = Host.Run("player LILAC", "- x40", "set direction FACING_LEFT", "state State_Ball", "-");
 			Assert.Equal(3f, s.player.attackPower);
-			Assert.Equal(4.5f, s.player.attackKnockback.x);
-			s.Run("set direction FACING_LEFT");
-			s.Run("-");
 			Assert.Equal(-4.5f, s.player.attackKnockback.x);
+			Assert.Equal(0f, s.player.velocity.x);
 		}
 
 		[Fact]
