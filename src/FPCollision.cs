@@ -13,8 +13,9 @@ public static class FPCollision {
 	}
 
 	/// <summary>
-	/// When the boxes overlap or touch (within 1 unit), other is pushed out along the shallowest
-	/// side and that side of the solid is returned.
+	/// When the boxes overlap or their sides meet, or other rests on top (within 1 unit above), other
+	/// is pushed out along the shallowest side and that side of the solid is returned; a box beside
+	/// the solid with a gap is left where it is.
 	/// </summary>
 	public static SolidCheck SolidAABB (FPBaseObject solid, FPHitBox boxS, FPBaseObject other, FPHitBox boxO) {
 		if (!boxS.enabled || !boxO.enabled) {
@@ -29,7 +30,7 @@ public static class FPCollision {
 		float otherTop = other.position.y + boxO.top;
 		float otherBottom = other.position.y + boxO.bottom;
 
-		if (otherRight < solidLeft - 1f || otherLeft > solidRight + 1f || otherBottom > solidTop + 1f || otherTop < solidBottom - 1f) {
+		if (otherRight < solidLeft || otherLeft > solidRight || otherBottom > solidTop + 1f || otherTop < solidBottom) {
 			return SolidCheck.None;
 		}
 

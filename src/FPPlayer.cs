@@ -1007,6 +1007,8 @@ using UnityEngine.Serialization;
             this.input.specialHold = Input.GetButton("Special");
             this.input.guardPress = Input.GetButtonDown("Guard");
             this.input.guardHold = Input.GetButton("Guard");
+            this.effectSpawnX = this.position.x;
+            this.effectSpawnY = this.position.y;
 
             state();
             this.Process360Movement();
@@ -1016,8 +1018,10 @@ using UnityEngine.Serialization;
             this.guardTime = Mathf.Max(this.guardTime - FPStage.deltaTime, 0f);
             this.voiceTimer = Mathf.Max(this.voiceTimer - FPStage.deltaTime, 0f);
 
-            // Energy refills at 0.5 per frame, so an empty bar is full again after 200 frames.
+            // Energy and Milla's cube energy refill at 0.5 per frame, so an empty bar is full again
+            // after 200 frames.
             this.energy = Mathf.Min(this.energy + 0.5f * FPStage.deltaTime, 100f);
+            this.millaCubeEnergy = Mathf.Min(this.millaCubeEnergy + 0.5f * FPStage.deltaTime, 100f);
         }
 
         // Plays an animation only when it is not the current one; clearing currentAnimation

@@ -9,7 +9,10 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public bool isPlaying { get; private set; }
+		// With no clip data, a clip started with Play lasts half a second (30 frames), as an animator state does.
+		int endFrame;
+
+		public bool isPlaying { get { return PlayerLoop.frameCount < endFrame; } }
 
 		public void PlayOneShot(AudioClip clip)
 		{
@@ -20,9 +23,9 @@ namespace UnityEngine
 		{
 			if (clip == null) return;
 			System.Console.WriteLine("audio: " + clip.name);
-			isPlaying = true;
+			endFrame = PlayerLoop.frameCount + 30;
 		}
 
-		public void Stop() { isPlaying = false; }
+		public void Stop() { endFrame = 0; }
 	}
 }

@@ -98,6 +98,7 @@ namespace Game.Tests
 			Assert.Equal(12f, s.player.groundVel);
 			Assert.Equal(3, Regex.Matches(o, "  Spark ").Count);
 			Assert.Contains("audio: sfxBoostLaunch", o);
+			Assert.Contains("  WhiteBurst x=0.2 y=32 ", o);
 		}
 
 		[Fact]
@@ -237,6 +238,8 @@ namespace Game.Tests
 			s.Run("up special attack");
 			Assert.Equal(0f, s.player.millaCubeEnergy);
 			Assert.Equal(7.07f, s.Newest<MillaCube>().velocity.x, 2);
+			Do(s, "- x300", "set energy 0", "special");
+			Assert.Contains("audio: sfxCube", s.Run("special attack"));
 			s = On("MILLA");
 			Do(s, "right", "-", "special", "special", "-");
 			Assert.Equal(-6f, s.player.groundVel);
@@ -294,9 +297,9 @@ namespace Game.Tests
 		public void MillaShieldWithoutCubeEnergyAndInTheAir()
 		{
 			Scene s = On("MILLA");
-			Do(s, "set energy 0", "set millaCubeEnergy 0", "special", "special attack", "-");
+			Do(s, "set energy 0", "set millaCubeEnergy -50", "special", "special attack", "-");
 			Assert.Null(s.Newest<MillaCube>());
-			Assert.Equal(0f, s.player.millaCubeEnergy);
+			Assert.Equal(-48.5f, s.player.millaCubeEnergy);
 			s = On("MILLA 0 1000");
 			Do(s, "special", "special", "-");
 			Assert.Equal(6f, s.player.velocity.x);

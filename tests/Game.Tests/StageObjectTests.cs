@@ -29,7 +29,10 @@ namespace Game.Tests
 			FPPushBlock b = s.Newest<FPPushBlock>();
 			Assert.True(s.player.onGround);
 			Assert.Equal(144f, s.player.position.y);
-			string o = Go(s, "set position.x 80", "- x10", "right x45");
+			s.Run("left x30");
+			s.Run("- x30");
+			Assert.Equal(72f, s.player.position.y);
+			string o = Go(s, "set position.x 80", "- x10", "right x65");
 			Assert.Contains("audio: sfxPush", o);
 			Assert.DoesNotContain("sfxSlam", o);
 			Assert.True(b.position.x > 170f);
@@ -257,7 +260,7 @@ namespace Game.Tests
 			var cases = new (float x, float y, SolidCheck side, float ox, float oy)[]
 			{
 				(2f, 19f, SolidCheck.Top, 2f, 20f), (-19f, 2f, SolidCheck.Left, -20f, 2f), (19f, -2f, SolidCheck.Right, 20f, -2f),
-				(-2f, -19f, SolidCheck.Bottom, -2f, -20f), (0f, 20.5f, SolidCheck.Top, 0f, 20f), (0f, 21.5f, SolidCheck.None, 0f, 21.5f),
+				(-2f, -19f, SolidCheck.Bottom, -2f, -20f), (0f, 20.5f, SolidCheck.Top, 0f, 20f), (0f, 21.5f, SolidCheck.None, 0f, 21.5f), (-20.5f, 2f, SolidCheck.None, -20.5f, 2f),
 			};
 			foreach (var c in cases)
 			{
