@@ -22,6 +22,9 @@ namespace UnityEngine
 
 	public class Animator : Behaviour
 	{
+		// How long every state lasts, in seconds.
+		internal const float clipLength = 0.5f;
+
 		string state;
 		float time;
 
@@ -48,7 +51,7 @@ namespace UnityEngine
 		// Called by PlayerLoop once a frame.
 		internal void Advance()
 		{
-			if (state != null) time += Time.deltaTime * speed / 0.5f;
+			if (state != null) time += Time.deltaTime * speed / clipLength;
 		}
 	}
 }

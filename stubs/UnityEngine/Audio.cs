@@ -9,7 +9,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		// With no clip data, a clip started with Play lasts half a second (30 frames), as an animator state does.
+		// With no clip data, a clip started with Play lasts as long as an animator state does.
 		int endFrame;
 
 		public bool isPlaying { get { return PlayerLoop.frameCount < endFrame; } }
@@ -23,7 +23,7 @@ namespace UnityEngine
 		{
 			if (clip == null) return;
 			System.Console.WriteLine("audio: " + clip.name);
-			endFrame = PlayerLoop.frameCount + 30;
+			endFrame = PlayerLoop.frameCount + Mathf.RoundToInt(Animator.clipLength / Time.deltaTime);
 		}
 
 		public void Stop() { endFrame = 0; }
