@@ -73,5 +73,6 @@ public class FPBase360 : FPBaseObject {
 				onGround = false;
 			}
 		}
+		transform.position = new Vector3(position.x, position.y, transform.position.z);
 	}
 }

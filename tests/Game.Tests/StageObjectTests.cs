@@ -32,7 +32,11 @@ namespace Game.Tests
 			s.Run("left x30");
 			s.Run("- x30");
 			Assert.Equal(72f, s.player.position.y);
-			string o = Go(s, "set position.x 80", "- x10", "right x65");
+			string o = Go(s, "set position.x 80", "- x10", "right x20");
+			float x = b.position.x;
+			o += Go(s, "right x10");
+			Assert.Equal(x + 10f, b.position.x);
+			o += Go(s, "right x8");
 			Assert.Contains("audio: sfxPush", o);
 			Assert.DoesNotContain("sfxSlam", o);
 			Assert.True(b.position.x > 170f);
