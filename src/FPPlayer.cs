@@ -28,7 +28,7 @@ using UnityEngine.Serialization;
                 {
                     state = State_Ground;
 
-                    if (characterID == FPCharacterID.MILLA && groundVel >= runThreshold)
+                    if (characterID == FPCharacterID.MILLA && Mathf.Abs(groundVel) >= runThreshold)
                     {
                         SetPlayerAnimation("Running");
                         animator.Play("Running_Loop");

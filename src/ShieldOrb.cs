@@ -77,6 +77,7 @@ public class ShieldOrb : FPBaseObject {
                 newWhiteBurst.scale.x = 1f;
                 newWhiteBurst.scale.y = 1f;
                 FPStage.DestroyStageObject(this);
+                return;
             }
 
             // After the return phase, only one orb may belong to each player; every other orb sees
@@ -93,6 +94,7 @@ public class ShieldOrb : FPBaseObject {
                         newWhiteBurst.scale.y = 1f;
 
                         FPStage.DestroyStageObject (this);
+                        break;
                     } 
                 }
             }
