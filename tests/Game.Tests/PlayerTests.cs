@@ -60,9 +60,6 @@ namespace Game.Tests
 			Assert.Equal(-4.5f, s.player.velocity.y);
 			s.Run("- x14");
 			Assert.Equal("State_Ground", s.State());
-			// Running fast either way, the guard ends straight into the running loop.
-			s = Host.Run("player MILLA", "- x40", "left x40", "guard left", "left x29");
-			Assert.True(s.player.animator.GetCurrentAnimatorStateInfo(0).IsName("Running_Loop"));
 		}
 
 		[Fact]

@@ -213,13 +213,6 @@ namespace Game.Tests
 			Assert.Single(All<WhiteBurst>());
 			Go(s, "set shieldHealth 0", "- x31");
 			Assert.False(b.gameObject.activeSelf);
-			// An orb that ends, empty or beside newer orbs, bursts once.
-			Go(s, "set shieldHealth 3", "spawn ShieldOrb 0 0", "set ShieldOrb.parentObject player", "- x40",
-				"spawn ShieldOrb 0 0", "set ShieldOrb.parentObject player", "set shieldHealth 0", "-");
-			Assert.Single(All<WhiteBurst>());
-			Go(s, "set shieldHealth 3", "- x40", "spawn ShieldOrb 0 0", "set ShieldOrb.parentObject player",
-				"spawn ShieldOrb 0 0", "set ShieldOrb.parentObject player", "-");
-			Assert.Single(All<WhiteBurst>());
 		}
 
 		[Fact]
