@@ -322,7 +322,7 @@ using UnityEngine.Serialization;
                 this.sfxIdle = this.swapCharacter.sfxIdle;
                 this.sfxMove = this.swapCharacter.sfxMove;
                 this.swapCharacter = this.swapCharacter.swapCharacter;
-                this.animator.runtimeAnimatorController = FPResources.animator[0];
+                this.animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_CAROL];
                 this.hasSpecialItem = false;
                 this.hasSwitchedAnimators = true;
 
@@ -542,7 +542,7 @@ using UnityEngine.Serialization;
                 this.sfxIdle = this.swapCharacter.sfxIdle;
                 this.sfxMove = this.swapCharacter.sfxMove;
                 this.swapCharacter = this.swapCharacter.swapCharacter;
-                this.animator.runtimeAnimatorController = FPResources.animator[0];
+                this.animator.runtimeAnimatorController = FPResources.animator[FPResources.ANIMATOR_CAROL];
                 this.hasSpecialItem = true;
                 this.hasSwitchedAnimators = true;
 

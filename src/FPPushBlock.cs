@@ -32,7 +32,7 @@ public class FPPushBlock : FPBase360
 		colliderBlock = GetComponent<Collider2D>();
 		base.Start();
 		// Every block overwrites the same static classID; registration is by type name.
-		classID = FPStage.RegisterObjectType(base.gameObject, GetType().Name, 0);
+		classID = FPStage.RegisterObjectType(base.gameObject, GetType().Name, FPObjectType.NEUTRAL);
 		objectID = classID;
 	}
 

@@ -15,7 +15,7 @@ public class FPPusher : FPBaseObject
 	private void Start()
 	{
 		base.Start();
-		classID = FPStage.RegisterObjectType(base.gameObject, GetType().Name, 0);
+		classID = FPStage.RegisterObjectType(base.gameObject, GetType().Name, FPObjectType.NEUTRAL);
 		objectID = classID;
 	}
 

@@ -38,14 +38,14 @@ public class FPResources : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		material[0] = Resources.Load<Material>("MatDefault");
-		material[1] = Resources.Load<Material>("MatFlash");
-		material[2] = Resources.Load<Material>("MatPlayerHit");
-		material[3] = Resources.Load<Material>("MatPlayerHit2");
-		animator[0] = Resources.Load("Carol Animator") as RuntimeAnimatorController;
-		animator[1] = Resources.Load("Carol Bike Animator") as RuntimeAnimatorController;
-		animator[2] = Resources.Load("BigWave") as RuntimeAnimatorController;
-		childSprite[0] = Resources.Load<FPChildSprite>("IceBlock");
-		childSprite[1] = Resources.Load<FPChildSprite>("IceBlockBack");
+		material[MATERIAL_DEFAULT] = Resources.Load<Material>("MatDefault");
+		material[MATERIAL_FLASH] = Resources.Load<Material>("MatFlash");
+		material[MATERIAL_PLAYERHIT] = Resources.Load<Material>("MatPlayerHit");
+		material[MATERIAL_PLAYERHIT2] = Resources.Load<Material>("MatPlayerHit2");
+		animator[ANIMATOR_CAROL] = Resources.Load("Carol Animator") as RuntimeAnimatorController;
+		animator[ANIMATOR_BIKECAROL] = Resources.Load("Carol Bike Animator") as RuntimeAnimatorController;
+		animator[ANIMATOR_BIGWAVE] = Resources.Load("BigWave") as RuntimeAnimatorController;
+		childSprite[CHILDSPRITE_ICEBLOCK] = Resources.Load<FPChildSprite>("IceBlock");
+		childSprite[CHILDSPRITE_ICEBLOCKBACK] = Resources.Load<FPChildSprite>("IceBlockBack");
 	}
 }
