@@ -82,7 +82,7 @@ public partial class FPPlayer : FPBase360
 				genericTimer = 0f;
 				state = State_Neera_AttackNeutral;
 				// A negative idleTimer keeps the fight stance for fightStanceTime before idling.
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 				Action_StopSound();
 			}
@@ -91,7 +91,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("AttackDown", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_AttackForward;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 				Action_PlayVoiceArray("HardAttack");
 				Action_PlaySound(sfxCyclone);
@@ -101,7 +101,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("AttackUp", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_AttackForward;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 			}
 			else if (state != State_Neera_AttackNeutral)
@@ -109,7 +109,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("AttackNeutral", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_AttackNeutral;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 				Action_StopSound();
 			}
@@ -121,7 +121,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("SpecialUp", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_AttackForward;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 			}
 			else if (state != State_Neera_Freeze)
@@ -129,7 +129,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("Freeze", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_Freeze;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 				Action_StopSound();
 				// voiceTimer of 800 rate-limits the special voice line between repeated freezes.
@@ -178,7 +178,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("AirAttackDown", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_AttackForward;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 				Action_PlayVoiceArray("HardAttack");
 				Action_PlaySound(sfxCyclone);
@@ -188,7 +188,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("AirAttackUp", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_AttackForward;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 			}
 			else if (state != State_Neera_AttackNeutral)
@@ -196,7 +196,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("AirAttackNeutral", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_AttackNeutral;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 				Action_StopSound();
 			}
@@ -208,7 +208,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("AirSpecialUp", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_AttackForward;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 			}
 			else if (state != State_Neera_Freeze)
@@ -216,7 +216,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("AirFreeze", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Neera_Freeze;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				combo = false;
 				Action_StopSound();
 				if (voiceTimer <= 0f)
@@ -262,7 +262,7 @@ public partial class FPPlayer : FPBase360
 						}
 						genericTimer = 0f;
 						state = State_Neera_AttackForward;
-						idleTimer = 0f - fightStanceTime;
+						idleTimer = -fightStanceTime;
 						combo = false;
 					}
 				}
@@ -649,7 +649,7 @@ public partial class FPPlayer : FPBase360
 				SetPlayerAnimation("Attack", 0f, 0f);
 				genericTimer = 0f;
 				state = State_Milla_Attack;
-				idleTimer = 0f - fightStanceTime;
+				idleTimer = -fightStanceTime;
 				Action_PlayVoiceArray("Attack");
 			}
 		}
@@ -678,7 +678,7 @@ public partial class FPPlayer : FPBase360
 			SetPlayerAnimation("AirAttack", 0f, 0f);
 			genericTimer = 0f;
 			state = State_Milla_Attack;
-			idleTimer = 0f - fightStanceTime;
+			idleTimer = -fightStanceTime;
 			Action_PlayVoiceArray("Attack");
 		}
 		else if (input.specialPress)

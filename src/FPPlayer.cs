@@ -339,7 +339,7 @@ using UnityEngine.Serialization;
                     // Spreads debris across -8..+8 by index, plus ±8 random. Example with 4
                     // sprites: the centres are -6, -2, 2 and 6 before jitter. Higher speeds lose
                     // upward speed.
-                    debris.velocity.x = Random.Range(-8f, 8f) - 8f + (i + 0.5f) * (16f / (float)this.debrisSprites.Length);
+                    debris.velocity.x = Random.Range(-8f, 8f) - 8f + (i + 0.5f) * (16f / this.debrisSprites.Length);
                     debris.velocity.y = Random.Range(8f, 20f) - Mathf.Abs(debris.velocity.x) * 0.75f;
                     debris.gravityStrength = -0.7f;
                     debris.debrisSprite = this.debrisSprites[i];
@@ -397,7 +397,7 @@ using UnityEngine.Serialization;
                     {
                         Dust dust = FPStage.CreateStageObject(Dust.classID, position.x, position.y) as Dust;
                         dust.parentObject = this;
-                        dust.xOffset = -24f + ((float)i * 12f);
+                        dust.xOffset = -24f + i * 12f;
                         dust.yOffset = -32f;
                         dust.velocity = new Vector2(0f, 0f);
                         dust.scale = new Vector3(1f, 1f, 1f);

@@ -67,7 +67,7 @@ public class FPStage : MonoBehaviour {
 			}
 		}
 		if (newObject == null) {
-			GameObject copy = Object.Instantiate(list[0].gameObject) as GameObject;
+			GameObject copy = Object.Instantiate(list[0].gameObject);
 			newObject = copy.GetComponent<FPBaseObject>();
 			list.Add(newObject);
 		}

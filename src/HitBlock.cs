@@ -45,7 +45,7 @@ public class HitBlock : FPBaseObject {
 			Vector2 rotationOffset;
 			rotationOffset.x = xOffset;
 			rotationOffset.y = yOffset;
-			rotationOffset = (Vector2)(rotationQuaternion * rotationOffset);
+			rotationOffset = rotationQuaternion * rotationOffset;
 			// Floored to whole units so the sprite lands on pixel positions.
 			newPosition.x = Mathf.Floor (origin.x + rotationOffset.x);
 			newPosition.y = Mathf.Floor (origin.y + rotationOffset.y);

@@ -117,7 +117,7 @@ public class MillaShield : FPBaseObject {
 			Vector2 rotationOffset;
 			rotationOffset.x = xOffset;
 			rotationOffset.y = yOffset;
-			rotationOffset = (Vector2)(rotationQuaternion * rotationOffset);
+			rotationOffset = rotationQuaternion * rotationOffset;
 			newPosition.x = Mathf.Floor (origin.x + rotationOffset.x);
 			newPosition.y = Mathf.Floor (origin.y + rotationOffset.y);
 		} else {

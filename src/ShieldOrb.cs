@@ -73,7 +73,7 @@ public class ShieldOrb : FPBaseObject {
             position.y = (position.y * 4f + this.targetY) * 0.2f;
             // After the return phase, an empty shield ends the orb with a burst.
             if(returnTimer <= 0f && parentObject.shieldHealth <= 0f){
-                WhiteBurst newWhiteBurst = ((WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, position.x, position.y));
+                WhiteBurst newWhiteBurst = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, position.x, position.y);
                 newWhiteBurst.scale.x = 1f;
                 newWhiteBurst.scale.y = 1f;
                 FPStage.DestroyStageObject(this);
@@ -89,7 +89,7 @@ public class ShieldOrb : FPBaseObject {
                     ShieldOrb otherShieldOrb = (ShieldOrb)currentBaseObject;
                     if (otherShieldOrb != this && otherShieldOrb.parentObject == parentObject) {
 
-                        WhiteBurst newWhiteBurst = ((WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, position.x, position.y));
+                        WhiteBurst newWhiteBurst = (WhiteBurst)FPStage.CreateStageObject(WhiteBurst.classID, position.x, position.y);
                         newWhiteBurst.scale.x = 1f;
                         newWhiteBurst.scale.y = 1f;
 
