@@ -37,9 +37,8 @@ public partial class FPPlayer : FPBase360 {
 						genericTimer = 0;
 						jumpDiscStart = new Vector2(position.x,position.y);
 						jumpDiscEnd = new Vector2(jumpDisc.position.x,jumpDisc.position.y);
-						// The warp state presumably moves the player from jumpDiscStart toward
-						// jumpDiscEnd using genericTimer, which is why the timer is reset to zero
-						// just above.
+						// The warp state moves the player from jumpDiscStart toward jumpDiscEnd
+						// using genericTimer, which is why the timer is reset to zero just above.
 						state = State_Carol_JumpDiscWarp;
 						
 						useSpecialItem = true;

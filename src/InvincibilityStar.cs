@@ -59,7 +59,6 @@ public class InvincibilityStar : FPBaseObject {
 				// currentJingle is 0.
 				if (parentObject.invincibilityTime <= 0.0f) {
 					if (FPAudio.currentJingle == 0) {
-						FPAudio.currentJingle = 0;
 						FPAudio.StopJingle ();
 					}
 					FPStage.DestroyStageObject (this);
