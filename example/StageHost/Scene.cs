@@ -15,7 +15,7 @@ namespace StageHost
 	{
 		const BindingFlags Members = BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
 		const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
-		static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+		static readonly CultureInfo Invariant = CultureInfo.InvariantCulture;
 		static readonly Assembly Game = typeof(FPBaseObject).Assembly;
 
 		public FPPlayer player;
@@ -88,37 +88,37 @@ namespace StageHost
 			return (T)Newest(typeof(T));
 		}
 
-		void Command(string line, string[] w)
+		void Command(string line, string[] words)
 		{
-			switch (w[0])
+			switch (words[0])
 			{
 			case "player":
-				MakePlayer((FPCharacterID)Enum.Parse(typeof(FPCharacterID), w[1]), w.Length > 3 ? Num(w[2]) : 0f, w.Length > 3 ? Num(w[3]) : 100f);
+				MakePlayer((FPCharacterID)Enum.Parse(typeof(FPCharacterID), words[1]), words.Length > 3 ? Num(words[2]) : 0f, words.Length > 3 ? Num(words[3]) : 100f);
 				return;
 			case "box":
-				float x1 = Num(w[1]), y1 = Num(w[2]), x2 = Num(w[3]), y2 = Num(w[4]);
+				float x1 = Num(words[1]), y1 = Num(words[2]), x2 = Num(words[3]), y2 = Num(words[4]);
 				GameObject box = new GameObject("Box");
 				box.transform.position = new Vector3((x1 + x2) / 2f, (y1 + y2) / 2f, 0f);
 				box.AddComponent<BoxCollider2D>().size = new Vector2(Math.Abs(x2 - x1), Math.Abs(y2 - y1));
 				return;
 			case "place":
-				Component placed = MakeObject(FindType(w[1]), Num(w[2]), Num(w[3]));
+				Component placed = MakeObject(FindType(words[1]), Num(words[2]), Num(words[3]));
 				newest[placed.GetType()] = placed;
 				return;
 			case "spawn":
-				int id = (int)FindType(w[1]).GetField("classID", BindingFlags.Public | BindingFlags.Static).GetValue(null);
-				FPBaseObject spawned = FPStage.CreateStageObject(id, Num(w[2]), Num(w[3]));
+				int id = (int)FindType(words[1]).GetField("classID", BindingFlags.Public | BindingFlags.Static).GetValue(null);
+				FPBaseObject spawned = FPStage.CreateStageObject(id, Num(words[2]), Num(words[3]));
 				newest[spawned.GetType()] = spawned;
 				return;
 			case "set":
-				Set(w[1], w[2]);
+				Set(words[1], words[2]);
 				return;
 			case "call":
-				Call(w[1]);
+				Call(words[1]);
 				return;
 			case "state":
 				FieldInfo state = player.GetType().GetField("state");
-				state.SetValue(player, Delegate.CreateDelegate(state.FieldType, player, w[1]));
+				state.SetValue(player, Delegate.CreateDelegate(state.FieldType, player, words[1]));
 				return;
 			case "gizmos":
 				Gizmos.drawn.Clear();
@@ -135,17 +135,17 @@ namespace StageHost
 					Console.WriteLine(drawn);
 				return;
 			}
-			Buttons(line, w);
+			Buttons(line, words);
 		}
 
 		/// <summary>
 		/// A line of held buttons, optionally ending in xN for N frames.
 		/// </summary>
-		void Buttons(string line, string[] w)
+		void Buttons(string line, string[] words)
 		{
 			List<string> held = new List<string>();
 			int frames = 1;
-			foreach (string word in w)
+			foreach (string word in words)
 			{
 				if (word == "-")
 					continue;
@@ -174,29 +174,30 @@ namespace StageHost
 				FPPlayer p = player;
 				string dir = p.direction == FPDirection.FACING_RIGHT ? "RIGHT" : p.direction == FPDirection.FACING_LEFT ? "LEFT" : p.direction.ToString();
 				Console.WriteLine("frame=" + PlayerLoop.frameCount + " state=" + (p.state == null ? "null" : p.state.Method.Name) + " anim=" + p.currentAnimation
-					+ " x=" + F(p.position.x) + " y=" + F(p.position.y) + " vx=" + F(p.velocity.x) + " vy=" + F(p.velocity.y) + " gv=" + F(p.groundVel)
-					+ " ground=" + (p.onGround ? "true" : "false") + " dir=" + dir + " health=" + F(p.health) + " shield=" + F(p.shieldHealth)
-					+ " energy=" + F(p.energy) + " inv=" + F(p.invincibilityTime) + " lives=" + F(p.lives));
+					+ " x=" + Format(p.position.x) + " y=" + Format(p.position.y) + " vx=" + Format(p.velocity.x) + " vy=" + Format(p.velocity.y) + " gv=" + Format(p.groundVel)
+					+ " ground=" + (p.onGround ? "true" : "false") + " dir=" + dir + " health=" + Format(p.health) + " shield=" + Format(p.shieldHealth)
+					+ " energy=" + Format(p.energy) + " inv=" + Format(p.invincibilityTime) + " lives=" + Format(p.lives));
 			}
 			foreach (FPBaseObject o in Live<FPBaseObject>())
 			{
 				if (o == player || templates.Contains(o))
 					continue;
-				Console.WriteLine("  " + o.GetType().Name + " x=" + F(o.position.x) + " y=" + F(o.position.y) + " sx=" + F(o.scale.x) + " sy=" + F(o.scale.y) + " angle=" + F(o.angle));
+				Console.WriteLine("  " + o.GetType().Name + " x=" + Format(o.position.x) + " y=" + Format(o.position.y) + " sx=" + Format(o.scale.x) + " sy=" + Format(o.scale.y) + " angle=" + Format(o.angle));
 			}
 		}
 
-		static string F(object value)
+		static string Format(object value)
 		{
-			float v = (float)Math.Round(Convert.ToDouble(value, Inv), 2);
+			float v = (float)Math.Round(Convert.ToDouble(value, Invariant), 2);
+			// Rounding can leave -0, which prints as "-0".
 			if (v == 0f)
 				v = 0f;
-			return v.ToString("0.##", Inv);
+			return v.ToString("0.##", Invariant);
 		}
 
 		static float Num(string s)
 		{
-			return float.Parse(s, Inv);
+			return float.Parse(s, Invariant);
 		}
 
 		static Type FindType(string name)
@@ -437,7 +438,7 @@ namespace StageHost
 			if (type == typeof(string))
 				return s;
 			if (type.IsPrimitive)
-				return Convert.ChangeType(double.Parse(s, Inv), type, Inv);
+				return Convert.ChangeType(double.Parse(s, Invariant), type, Invariant);
 			if (s == "null")
 				return null;
 			if (s == "player")
